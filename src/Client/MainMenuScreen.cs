@@ -97,7 +97,7 @@ namespace TalbeZo
 
             isgameFocus = true;
 
-            PauseGameOverlayTex = Content.Load<Texture2D>("Base/BlankTex");
+            PauseGameOverlayTex = Content.Load<Texture2D>("Base/Blanktex");
 
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
             Mouse.SetPosition(viewport.Width / 2, ScreenManager.GraphicsDevice.Viewport.Height / 2 + 50);

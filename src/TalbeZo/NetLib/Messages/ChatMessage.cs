@@ -1,0 +1,10 @@
+namespace NetLib
+{
+    /// <summary>
+    /// A line of chat, with its sender's name.
+    /// </summary>
+    public class ChatMessage : Message
+    {
+        public string chat;
+    }
+}

@@ -1,0 +1,9 @@
+namespace NetLib
+{
+    /// <summary>
+    /// The host tells every player that all are ready.
+    /// </summary>
+    public class EveryOneReadyMessage : Message
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace NetLib
+{
+    /// <summary>
+    /// The host tells every player which level starts.
+    /// </summary>
+    public class NextLevelMessage : Message
+    {
+        public int lvlnumber;
+    }
+}
