@@ -79,12 +79,20 @@ namespace TalbeZo.Tests
         }
 
         /// <summary>Waits until the condition, read on the game's thread, holds.</summary>
-        public void Until(Func<bool> condition, double seconds = 15, Action meanwhile = null)
+        public void Until(Func<bool> condition, params TestPeer[] peers)
+        {
+            Until(condition, 15, peers);
+        }
+
+        public void Until(Func<bool> condition, double seconds, params TestPeer[] peers)
         {
             var clock = Stopwatch.StartNew();
+            foreach (TestPeer peer in peers)
+                peer.Pump();
             while (!Do(condition))
             {
-                meanwhile?.Invoke();
+                foreach (TestPeer peer in peers)
+                    peer.Pump();
                 Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out waiting");
                 Frames(1);
             }
@@ -129,9 +137,15 @@ namespace TalbeZo.Tests
             get { return Do(() => Field<List<string>>(Net.TextDisplay, "lines").ToList()); }
         }
 
+        /// <summary>Whether the text display holds the line; read it on the game's thread.</summary>
         public bool Shows(string line)
         {
-            return Field<List<string>>(Net.TextDisplay, "lines").Contains(line);
+            return Shows(l => l == line);
+        }
+
+        public bool Shows(Func<string, bool> line)
+        {
+            return Field<List<string>>(Net.TextDisplay, "lines").Any(line);
         }
 
         public void MoveTo(int x, int y)
