@@ -27,6 +27,7 @@ namespace TalbeZo.Tests
         readonly ConcurrentQueue<Action> actions = new ConcurrentQueue<Action>();
         readonly Thread thread;
         long frames;
+        volatile bool releasing;
         Exception crash;
 
         public GameFixture()
@@ -41,6 +42,7 @@ namespace TalbeZo.Tests
                 started.Set();
                 try { Game.Run(); }
                 catch (Exception e) { crash = e; }
+                Game.Dispose();
             });
             thread.IsBackground = true;
             thread.Start();
@@ -51,6 +53,8 @@ namespace TalbeZo.Tests
         /// <summary>Runs the function on the game's thread, between two frames.</summary>
         public T Do<T>(Func<T> function)
         {
+            if (Thread.CurrentThread == thread)
+                return function();
             T result = default(T);
             Exception error = null;
             var done = new ManualResetEventSlim();
@@ -119,10 +123,9 @@ namespace TalbeZo.Tests
             get { return Field<List<GameScreen>>(Screens, "screens"); }
         }
 
-        /// <summary>The screen on top; read it on the game's thread (in Do or Until).</summary>
         public GameScreen Top
         {
-            get { return ScreenList.Last(); }
+            get { return Do(() => ScreenList.Last()); }
         }
 
         /// <summary>The network object that every screen shares.</summary>
@@ -137,15 +140,9 @@ namespace TalbeZo.Tests
             get { return Do(() => Field<List<string>>(Net.TextDisplay, "lines").ToList()); }
         }
 
-        /// <summary>Whether the text display holds the line; read it on the game's thread.</summary>
         public bool Shows(string line)
         {
-            return Shows(l => l == line);
-        }
-
-        public bool Shows(Func<string, bool> line)
-        {
-            return Field<List<string>>(Net.TextDisplay, "lines").Any(line);
+            return Lines.Contains(line);
         }
 
         public void MoveTo(int x, int y)
@@ -154,13 +151,17 @@ namespace TalbeZo.Tests
             Frames(3);
         }
 
-        /// <summary>Clicks at a point of the window (or outside it).</summary>
+        /// <summary>
+        /// Clicks at a point of the window (or outside it): the button is let go as soon
+        /// as a frame has seen it down.
+        /// </summary>
         public void Click(int x, int y)
         {
             MoveTo(x, y);
+            releasing = true;
             XDoTool("mousedown", "1");
-            Frames(3);
-            XDoTool("mouseup", "1");
+            while (releasing)
+                Thread.Sleep(2);
             Frames(3);
         }
 
@@ -218,6 +219,11 @@ namespace TalbeZo.Tests
             {
                 while (fixture.actions.TryDequeue(out Action action))
                     action();
+                if (fixture.releasing && Mouse.GetState().LeftButton == ButtonState.Pressed)
+                {
+                    XDoTool("mouseup", "1");
+                    fixture.releasing = false;
+                }
                 Interlocked.Increment(ref fixture.frames);
             }
         }

@@ -23,7 +23,7 @@ namespace TalbeZo.Tests
         LobbyScreen HostFromTheMenu()
         {
             game.Show(new MainMenuScreen("alice", "Zed"));
-            game.Click(400, 307);
+            game.Click(400, 212);
             game.Until(() => game.Top is LobbyScreen);
             return game.Do(() => (LobbyScreen)game.Top);
         }
@@ -78,7 +78,7 @@ namespace TalbeZo.Tests
                 bob.WaitFor(() => bob.Last<ChatMessage>()?.chat == "alice:yo");
 
                 carl.Net.ShutDown();
-                game.Until(() => game.Shows(l => l.EndsWith(" carl has Disconected")), bob);
+                game.Until(() => game.Lines.Any(l => l.EndsWith(" carl has Disconected")), bob);
                 bob.WaitFor(() => bob.Last<LobbyDisconnectMessage>()?.PlayerName == "carl");
                 Assert.Equal(2, game.Do(() => GameFixture.Field<Dictionary<long, string>>(lobby, "PlayerJoinedList").Count));
             }

@@ -26,7 +26,7 @@ namespace TalbeZo.Tests
             game.Until(() => game.Screens.musicManager.IsGameMusicPlaying);
             float car = game.Do(() => GameFixture.Field<Vector2>(menu, "zombCarR").X);
 
-            game.MoveTo(400, 307);
+            game.MoveTo(400, 212);
             game.Until(() => GameFixture.Field<int>(menu, "selectedEntry") == 1);
             game.Key("Up");
             Assert.Equal(2, Selected(menu));
@@ -34,7 +34,7 @@ namespace TalbeZo.Tests
             game.Key("Down");
             Assert.Equal(0, Selected(menu));
 
-            game.Click(400, 352);
+            game.Click(400, 237);
             game.Until(() => game.Top is UserSettingsScreen);
             BulletMarks marks = game.Do(() => GameFixture.Field<BulletMarks>(menu, "bulletmarks"));
             Assert.Single(game.Do(() => GameFixture.Field<List<Vector2>>(marks, "Positions")));

@@ -42,11 +42,11 @@ namespace TalbeZo.Tests
                     GameFixture.XDoTool("search", "--sync", "--onlyvisible", "--pid", game.Id.ToString(), "--name", ".", "windowmove", "%@", "0", "0");
                     Thread.Sleep(2000);
 
-                    Click(400, 397);
+                    Click(400, 262);
                     Key("Escape");
                     Assert.False(game.WaitForExit(2000));
 
-                    Click(400, 397);
+                    Click(400, 262);
                     Key("Return");
                     Assert.True(game.WaitForExit(10000));
                     Assert.Equal(0, game.ExitCode);

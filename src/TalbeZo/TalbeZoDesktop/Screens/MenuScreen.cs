@@ -73,13 +73,13 @@ namespace TalbeZo
         /// </summary>
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
-            Vector2 position = new Vector2(0f, 250f);
+            Vector2 position = new Vector2(0f, 175f);
 
             foreach (MenuEntry menuEntry in menuEntries)
             {
                 position.X = ScreenManager.GraphicsDevice.Viewport.Width / 2 - menuEntry.DrawRectangleSize.X / 2;
                 menuEntry.DrawRectangle = new Rectangle((int)position.X, (int)position.Y, (int)menuEntry.DrawRectangleSize.X, (int)menuEntry.DrawRectangleSize.Y);
-                position.Y += menuEntry.DrawRectangleSize.Y + 20;
+                position.Y += menuEntry.DrawRectangleSize.Y;
             }
         }
 
@@ -96,7 +96,7 @@ namespace TalbeZo
             }
 
             // Draw the menu title centered on the screen
-            Vector2 titlePosition = new Vector2(graphics.Viewport.Width / 2, 120);
+            Vector2 titlePosition = new Vector2(graphics.Viewport.Width / 2, 80);
             Vector2 titleOrigin = font.MeasureString(menuTitle) / 2;
             Color titleColor = new Color(192, 192, 192);
 
