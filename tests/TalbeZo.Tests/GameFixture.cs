@@ -151,15 +151,26 @@ namespace TalbeZo.Tests
             Frames(3);
         }
 
-        /// <summary>
-        /// Clicks at a point of the window (or outside it): the button is let go as soon
-        /// as a frame has seen it down.
-        /// </summary>
+        /// <summary>Clicks at a point of the window (or outside it).</summary>
         public void Click(int x, int y)
         {
-            MoveTo(x, y);
-            releasing = true;
-            XDoTool("mousedown", "1");
+            ClickAt(() => new Point(x, y));
+        }
+
+        /// <summary>
+        /// Clicks, between two frames, at the point the function finds then: the next
+        /// frame sees the pointer there with the button down, and the button is let go
+        /// as soon as a frame has seen it down.
+        /// </summary>
+        public void ClickAt(Func<Point> target)
+        {
+            Do(() =>
+            {
+                Point point = target();
+                Mouse.SetPosition(point.X, point.Y);
+                releasing = true;
+                XDoTool("mousedown", "1");
+            });
             while (releasing)
                 Thread.Sleep(2);
             Frames(3);
@@ -217,13 +228,13 @@ namespace TalbeZo.Tests
 
             public override void Update(GameTime gameTime)
             {
-                while (fixture.actions.TryDequeue(out Action action))
-                    action();
                 if (fixture.releasing && Mouse.GetState().LeftButton == ButtonState.Pressed)
                 {
                     XDoTool("mouseup", "1");
                     fixture.releasing = false;
                 }
+                while (fixture.actions.TryDequeue(out Action action))
+                    action();
                 Interlocked.Increment(ref fixture.frames);
             }
         }
