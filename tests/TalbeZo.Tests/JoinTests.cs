@@ -44,7 +44,7 @@ namespace TalbeZo.Tests
             JoinScreen list = game.Show(new JoinScreen("bob", "Zed"));
             game.Until(() => game.Shows("No Server Found"), 20);
             game.Click(120, 360);
-            Assert.Contains("Select A Server First!", game.Lines);
+            Assert.Equal(new[] { "Network Scanning Existing Servers", "No Server Found", "Network Scanning Existing Servers", "Select A Server First!", "Network Scanning Existing Servers" }, game.Lines);
 
             using (var host = new TestPeer())
             {
