@@ -118,6 +118,13 @@ namespace TalbeZo.Tests
             return screen;
         }
 
+        /// <summary>The peer joins this copy's hosted lobby under the name.</summary>
+        public void JoinLobby(TestPeer peer, string name)
+        {
+            peer.Join(name);
+            Until(() => Shows(string.Format("[127.0.0.1] {0} has Connected Successfully", name)), peer);
+        }
+
         public List<GameScreen> ScreenList
         {
             get { return Field<List<GameScreen>>(Screens, "screens"); }

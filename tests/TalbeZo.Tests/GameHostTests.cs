@@ -26,8 +26,7 @@ namespace TalbeZo.Tests
             game.Show(new LobbyScreen(true, "alice", "Zed"));
             foreach (TestPeer peer in peers)
             {
-                peer.Join("bob");
-                game.Until(() => game.Lines.Any(l => l.EndsWith("has Connected Successfully")), peer);
+                game.JoinLobby(peer, "bob");
                 game.Do(() => game.Net.TextDisplay.Clear());
             }
             game.Click(680, 495);

@@ -28,12 +28,6 @@ namespace TalbeZo.Tests
             return game.Do(() => (LobbyScreen)game.Top);
         }
 
-        void JoinAs(TestPeer peer, string name)
-        {
-            peer.Join(name);
-            game.Until(() => game.Shows(string.Format("[127.0.0.1] {0} has Connected Successfully", name)), peer);
-        }
-
         [Fact]
         public void HostingAnswersDiscoveryWithTheServerNameAndLobby()
         {
@@ -55,10 +49,10 @@ namespace TalbeZo.Tests
             using (var bob = new TestPeer())
             using (var carl = new TestPeer())
             {
-                JoinAs(bob, "bob");
+                game.JoinLobby(bob, "bob");
                 Assert.Contains("[127.0.0.1] bob is Connecting", game.Lines);
                 bob.WaitFor(() => bob.Messages.OfType<LobbyPlayerJoinedMessage>().Any(m => m.PlayerName == "alice"));
-                JoinAs(carl, "carl");
+                game.JoinLobby(carl, "carl");
                 bob.WaitFor(() => bob.Last<LobbyJoinMessage>()?.PlayerName == "carl");
                 Assert.Equal(new[] { "alice", "bob", "carl" }, game.Do(() => GameFixture.Field<Dictionary<long, string>>(lobby, "PlayerJoinedList").Values.ToArray()));
 
@@ -90,7 +84,7 @@ namespace TalbeZo.Tests
             HostFromTheMenu();
             using (var bob = new TestPeer())
             {
-                JoinAs(bob, "bob");
+                game.JoinLobby(bob, "bob");
                 game.Click(680, 495);
                 bob.WaitFor(() => bob.Last<StartGameMessage>() != null);
                 game.Until(() => game.Shows("Starting Game in 3."), bob);
