@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -21,8 +22,8 @@ namespace TalbeZo.Tests
             this.game = game;
         }
 
-        /// <summary>Lists the host, selects it and joins as "bob"; returns the screen joined.</summary>
-        GameScreen JoinThroughTheList(TestPeer host, string state)
+        /// <summary>Lists the host, selects it and clicks Join as "bob".</summary>
+        void SelectTheHostAndJoin(TestPeer host, string state)
         {
             JoinScreen list = game.Show(new JoinScreen("bob", "Zed"));
             host.Host("Zed_" + state);
@@ -32,6 +33,12 @@ namespace TalbeZo.Tests
 
             game.Click(400, 88);
             game.Click(120, 360);
+        }
+
+        /// <summary>Lists the host, selects it and joins as "bob"; returns the screen joined.</summary>
+        GameScreen JoinThroughTheList(TestPeer host, string state)
+        {
+            SelectTheHostAndJoin(host, state);
             game.Until(() => !(game.Top is JoinScreen), host);
             host.WaitFor(() => host.Statuses.Contains(NetConnectionStatus.Connected));
             Assert.Equal("bob", host.Hail);
@@ -69,6 +76,23 @@ namespace TalbeZo.Tests
                 host.Net.SendMessageTo(new LobbyPlayerJoinedMessage { PlayerId = host.Id, PlayerName = "alice" }, host.Connection, NetDeliveryMethod.ReliableOrdered);
                 game.Until(() => GameFixture.Field<Dictionary<long, string>>(lobby, "PlayerJoinedList").Values.SequenceEqual(new[] { "bob", "alice" }), host);
                 Assert.Contains("You have Connected To: [127.0.0.1:54321] Lobby Server.", game.Lines);
+            }
+        }
+
+        [Fact]
+        public void WhatArrivesAfterTheAnswerThatOpensTheLobbyIsLeftToTheLobby()
+        {
+            using (var host = new TestPeer())
+            {
+                SelectTheHostAndJoin(host, "Lobby");
+                // Between two frames, the host answers the Join's request and another scan's: both answers wait together.
+                game.Do(() =>
+                {
+                    game.Net.Network.DiscoverLocalPeers(54321);
+                    host.WaitFor(() => GameFixture.Field<ConcurrentQueue<NetIncomingMessage>>(game.Net.Network, "incoming").Count >= 2);
+                });
+                game.Frames(3);
+                Assert.IsType<LobbyScreen>(Assert.Single(game.Do(() => game.ScreenList.ToList())));
             }
         }
 

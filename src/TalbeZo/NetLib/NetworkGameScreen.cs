@@ -18,12 +18,13 @@ namespace NetLib
         }
 
         /// <summary>
-        /// Reads what arrived and hands each message to the screen.
+        /// Reads what arrived and hands each message to the screen; once the screen
+        /// has removed itself, the rest stays queued for the screen that replaced it.
         /// </summary>
         protected void ProcessMessages()
         {
             NetIncomingMessage msg;
-            while ((msg = network.Network.ReadMessage()) != null)
+            while (ScreenManager.HasScreen(this) && (msg = network.Network.ReadMessage()) != null)
             {
                 switch (msg.MessageType)
                 {

@@ -168,6 +168,14 @@ namespace TalbeZo
         }
 
         /// <summary>
+        /// Tells whether the screen is one of this manager's screens.
+        /// </summary>
+        public bool HasScreen(GameScreen screen)
+        {
+            return screens.Contains(screen);
+        }
+
+        /// <summary>
         /// Starts the background music.
         /// </summary>
         public void playBGM()
