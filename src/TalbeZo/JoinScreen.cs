@@ -117,6 +117,7 @@ namespace TalbeZo
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
             spriteBatch = ScreenManager.SpriteBatch;
             screenFont = ScreenManager.Font;
+            currentmouseState = Mouse.GetState();
             //开始搜索游戏
             network.LookForGame(GAME_NAME, GAME_PORT);
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using NetLib;
 using Xunit;
 
@@ -76,6 +77,21 @@ namespace TalbeZo.Tests
                 bob.WaitFor(() => bob.Last<LobbyDisconnectMessage>()?.PlayerName == "carl");
                 Assert.Equal(2, game.Do(() => GameFixture.Field<Dictionary<long, string>>(lobby, "PlayerJoinedList").Count));
             }
+        }
+
+        [Fact]
+        public void ServersHeldDownShowsTheServerList()
+        {
+            HostFromTheMenu();
+            game.Do(() =>
+            {
+                Mouse.SetPosition(120, 495);
+                GameFixture.XDoTool("mousedown", "1");
+            });
+            game.Frames(10);
+            GameFixture.XDoTool("mouseup", "1");
+            game.Frames(3);
+            Assert.IsType<JoinScreen>(game.Top);
         }
 
         [Fact]
