@@ -163,6 +163,7 @@ namespace TalbeZo
             pos = Pos;
             Rotation = 0;
             movestyle = ZombieStyle;
+            isReturning = false;
         }
         public void KILL()
         {

@@ -483,6 +483,7 @@ namespace TalbeZo
                         network.TextDisplay.ResetMaxMessage();
                         network.TextDisplay.AddText("Entering " + ServerName + " End", Color.DeepPink);
                         ScreenManager.RemoveScreen(this);
+                        ScreenManager.AddScreen(new GamePlayScreen(NameEntry.Text, ServerName,null,null, GameState.End), null);
                         break;
 
 

@@ -79,6 +79,23 @@ namespace TalbeZo.Tests
         }
 
         [Fact]
+        public void AZombieSpawnedAgainCrossesBeforeItTurnsBack()
+        {
+            var zombie = new Zombie(null, null, null, null);
+            for (int spawn = 0; spawn < 2; spawn++)
+            {
+                zombie.Spawn(new Vector2(-100, 400), 6);
+                float farthest = -100;
+                while (zombie.isalive)
+                {
+                    zombie.Update(new GameTime());
+                    farthest = System.Math.Max(farthest, zombie.pos.X);
+                }
+                Assert.True(farthest >= 400);
+            }
+        }
+
+        [Fact]
         public void TogetherAJoinerGetsTheHostsGameAndItsShotsScoreForIt()
         {
             using (var bob = new TestPeer())

@@ -191,6 +191,11 @@ namespace TalbeZo.Tests
                 Assert.Equal(GameState.Area2, game.Do(() => GameFixture.Field<GameState>(play, "gamestate")));
                 host.WaitFor(() => host.Last<ClientReadyMessage>() != null);
             }
+            using (var host = new TestPeer())
+            {
+                var end = Assert.IsType<GamePlayScreen>(JoinThroughTheList(host, "End"));
+                Assert.Equal(GameState.End, game.Do(() => GameFixture.Field<GameState>(end, "gamestate")));
+            }
         }
 
         [Fact]
