@@ -355,6 +355,7 @@ namespace TalbeZo
         }
         void settingsMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
+            ScreenManager.Game.Deactivated -= AltTabEvent;
             ScreenManager.RemoveScreen(this);
             if (Username == null && Servername == null)
                 ScreenManager.AddScreen(new UserSettingsScreen("No Name", "A Rail Shooter Game"), null);

@@ -1244,7 +1244,6 @@ namespace TalbeZo
                         CreateSplat(zombielist[zombietoremove].pos);
                         SendZombieDie();
                         DeathSound();
-                        DeathSound();
                         zombieskilled++;
                         zombielist[zombietoremove].KILL();
                         foreach (CrossHair cr in Playercrosshairs)

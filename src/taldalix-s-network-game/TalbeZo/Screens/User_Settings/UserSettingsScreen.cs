@@ -169,6 +169,7 @@ namespace TalbeZo
                     else if (ExitBtnRect.Contains(cursorPos))
                     {
                         network.TextDisplay.Clear();
+                        ScreenManager.Game.Deactivated -= AltTabEvent;
                         ScreenManager.RemoveScreen(this);
                         ScreenManager.AddScreen(new MainMenuScreen(NameEntry.Text, ServerNameEntry.Text));
                     }
